@@ -17,6 +17,12 @@ namespace RenneVik.Ui
         
         public const string TelreZo = "TelreZo";
 
+        /// <summary>
+        /// Bundle variables holding the shortcut choices: any non-empty value means create them.
+        /// </summary>
+        public const string InstallDesktopShortcutsVariableName = "INSTALLDESKTOPSHORTCUTS";
+        public const string InstallStartMenuShortcutsVariableName = "INSTALLSTARTMENUSHORTCUTS";
+
         #endregion
 
         #region IPs

@@ -2,23 +2,13 @@ using System;
 using System.ComponentModel.Composition;
 using System.Windows.Controls;
 using System.Windows;
-using InstallerCommon.Ui.Ui.Pages;
 using InstallerCommon.Ui.ViewModels;
 using Pelreria.VisualInstaller;
-using Pelreria.VisualInstaller.Compatibility;
-using RenneVik.Ui.Compatibility;
-using Pelreria.Setup.Cleanup.Primitives;
-using Pelreria.Setup.Cleanup.CleanupTasks.Environment;
-using Pelreria.VisualInstaller.Data.ExtensibilityCallbacks;
 using RenneVik.Ui.Analytics;
 using System.Security.Cryptography;
 using RenneVik.Ui.ViewModels;
-using Pelreria.VisualInstaller.Navigation;
 using Pelreria.VisualInstaller.Status;
 using InstallerCommon.Ui.Localization;
-using Pelreria.Setup.Cleanup.CleanupTasks.Packages;
-using Pelreria.Setup.Cleanup;
-using InstallerCommon.Ui.Factories;
 using InstallerCommon.Ui.Enums;
 
 namespace RenneVik.Ui

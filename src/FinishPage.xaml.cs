@@ -2,20 +2,12 @@ using System;
 using System.ComponentModel.Composition;
 using System.Windows.Controls;
 using System.Windows;
-using Pelreria.VisualInstaller.Compatibility;
-using RenneVik.Ui.Compatibility;
 using Pelreria.VisualInstaller;
-using InstallerCommon.Ui.Ui.Pages;
 using System.Security.Cryptography;
-using Pelreria.VisualInstaller.Data.ExtensibilityCallbacks;
 using RenneVik.Ui.Analytics;
 using RenneVik.Ui.ViewModels;
-using Pelreria.VisualInstaller.Data;
 using Pelreria.VisualInstaller.Status;
-using Pelreria.VisualInstaller.Navigation;
-using Pelreria.VisualInstaller.Utils;
 using InstallerCommon.Ui.Localization;
-using LanguageHelper = InstallerCommon.Ui.Localization.LanguageHelper;
 using InstallerCommon.Ui.Enums;
 
 namespace RenneVik.Ui

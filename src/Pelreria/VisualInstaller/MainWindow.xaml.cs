@@ -12,7 +12,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using InstallerCommon.Ui.Localization;
-using InstallerCommon.Ui.Messaging;
 using InstallerCommon.Ui.Analytics;
 using Pelreria.Base.UI;
 using System.Windows.Markup;

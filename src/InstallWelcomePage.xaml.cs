@@ -7,6 +7,7 @@ using InstallerCommon.Ui;
 using InstallerCommon.Ui.Enums;
 using RenneVik.Ui.ViewModels;
 using Pelreria.VisualInstaller;
+using RenneVik.Ui.Analytics;
 
 namespace RenneVik.Ui
 {
@@ -79,6 +80,7 @@ namespace RenneVik.Ui
         void _model_LanguageChanged(object sender, EventArgs e)
         {
             OptionsPageInit.InitStrings();
+            TelreZoInstallerAnalytics.TrackInstallerLanguageChange(model.SelectedLanguage.TwoLetterISOLanguageName);
         }
 
         void _model_PropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -33,7 +33,7 @@ namespace InstallerCommon.Ui.ViewModels
 
             Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
             process.EnableRaisingEvents = true;
-            process.Exited += (sender, e) => dispatcher.BeginInvoke(new Action(() =>
+            process.Exited += (sender, e) => dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
             {
                 logger.Log("Closed: " + fileName);
                 collection.Remove(this);

@@ -40,10 +40,10 @@ namespace Pelreria.VisualInstaller
             bootstrapper.DetectBegin += (sender, e) => installed = e.Installed;
             bootstrapper.DetectRelatedBundle += (sender, e) => newerVersionInstalled |= e.Operation == RelatedOperation.Downgrade;
             bootstrapper.DetectPackageComplete += Bootstrapper_DetectPackageComplete;
-            bootstrapper.DetectComplete += (sender, e) => Dispatcher.Invoke(new Action(DetectComplete));
+            bootstrapper.DetectComplete += (sender, e) => OnUiThread(DetectComplete);
             bootstrapper.PlanComplete += Bootstrapper_PlanComplete;
             bootstrapper.Error += Bootstrapper_Error;
-            bootstrapper.ApplyComplete += (sender, e) => Dispatcher.Invoke(new Action(() => ApplyComplete(e.Status)));
+            bootstrapper.ApplyComplete += (sender, e) => OnUiThread(() => ApplyComplete(e.Status));
 
             bootstrapper.CachePackageBegin += AnswerCancel;
             bootstrapper.CacheAcquireProgress += AnswerCancel;
@@ -176,7 +176,7 @@ namespace Pelreria.VisualInstaller
         public void Quit()
         {
             Model.Logger.Log("Quitting with exit code " + ExitCode);
-            Dispatcher.BeginInvokeShutdown(DispatcherPriority.Normal);
+            Dispatcher.InvokeShutdown();
         }
 
         /// <summary>
@@ -191,6 +191,21 @@ namespace Pelreria.VisualInstaller
             else
             {
                 CloseWindow();
+            }
+        }
+
+        /// <summary>
+        /// Runs the action on the UI thread and waits for it.
+        /// </summary>
+        private void OnUiThread(Action action)
+        {
+            if (Dispatcher.CheckAccess())
+            {
+                action();
+            }
+            else
+            {
+                Dispatcher.Invoke(DispatcherPriority.Send, action);
             }
         }
 
@@ -243,7 +258,7 @@ namespace Pelreria.VisualInstaller
         {
             if (e.Status < 0)
             {
-                Dispatcher.Invoke(new Action(() => ApplyComplete(e.Status)));
+                OnUiThread(() => ApplyComplete(e.Status));
                 return;
             }
 

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Pelreria.VisualInstaller.Utilities;
@@ -17,11 +18,12 @@ namespace Pelreria.VisualInstaller
         }
 
         /// <summary>
-        /// The folder of the bootstrapper application's assemblies and its payloads.
+        /// The folder of the bootstrapper application's assemblies and its payloads; the code
+        /// base, as the host may run shadow copies of the assemblies.
         /// </summary>
         public static string BootstrapperFolder
         {
-            get { return Path.GetDirectoryName(typeof(Model).Assembly.Location); }
+            get { return Path.GetDirectoryName(new Uri(typeof(Model).Assembly.CodeBase).LocalPath); }
         }
 
         public Logger Logger { get; private set; }

@@ -20,8 +20,11 @@ namespace RenneVik.Ui.Tests
         {
             Installer.OnOwnThread(() =>
             {
+                // UpdateRequired declines as the product's page does without an old office suite.
+                var updateRequired = new TestPage("UpdateRequired", vm => new UpdateRequiredPageViewModel(vm), page => false);
                 var fresh = new Installer();
-                fresh.Detect();
+                fresh.Detect(TestPage.All().Concat(new[] { updateRequired }).ToArray());
+                Assert.Equal(1, updateRequired.Initialized);
                 Assert.Equal("InstallWelcome", fresh.ViewModel.CurrentPage.PageName);
                 Assert.Equal(InstallationMode.Install, fresh.ViewModel.InstallationMode);
 

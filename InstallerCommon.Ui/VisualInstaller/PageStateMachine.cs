@@ -58,7 +58,7 @@ namespace Pelreria.VisualInstaller
             }
 
             int navigation = ++navigations;
-            IBootstrapperPage page = pages.FirstOrDefault(p => p.PageName == pageName);
+            IBootstrapperPage page = Find(pageName);
             if (page != null)
             {
                 page.Initialize(mainViewModel);
@@ -97,7 +97,7 @@ namespace Pelreria.VisualInstaller
         {
             foreach (string pageName in sequence.TakeWhile(name => name != "Progress"))
             {
-                IBootstrapperPage page = pages.FirstOrDefault(p => p.PageName == pageName);
+                IBootstrapperPage page = Find(pageName);
                 if (page == null)
                 {
                     continue;
@@ -113,6 +113,11 @@ namespace Pelreria.VisualInstaller
             }
 
             mainViewModel.PlanAction(mainViewModel.Bootstrapper.Command.Action);
+        }
+
+        private IBootstrapperPage Find(string pageName)
+        {
+            return pages.FirstOrDefault(page => page.PageName == pageName);
         }
 
         private static LaunchAction ActionOf(InstallationMode mode)

@@ -13,14 +13,16 @@ namespace InstallerCommon.Ui
 
         /// <summary>
         /// Shows the localized message (formatted with the product name) under the localized
-        /// caption, logs it and quits with an error, installing nothing. A silent run only logs.
+        /// caption, logs it and quits with an error, installing nothing. A silent or embedded run
+        /// only logs.
         /// </summary>
         public static void ShowMessageAndTerminate(MainWindowViewModel mainViewModel, string productName, string messageId, string captionId)
         {
             string message = string.Format(mainViewModel.LocalizationReader.GetString(messageId), productName);
             mainViewModel.Model.Logger.Log("Setup stopped: " + message);
 
-            if (mainViewModel.Bootstrapper.Command.Display != Display.None)
+            Display display = mainViewModel.Bootstrapper.Command.Display;
+            if (display != Display.None && display != Display.Embedded)
             {
                 ShowMessage(message, mainViewModel.LocalizationReader.GetString(captionId));
             }

@@ -23,7 +23,12 @@ namespace RenneVik.Ui.Tests
                 // UpdateRequired declines as the product's page does without an old office suite.
                 var updateRequired = new TestPage("UpdateRequired", vm => new UpdateRequiredPageViewModel(vm), page => false);
                 var fresh = new Installer();
-                fresh.Detect(TestPage.All().Concat(new[] { updateRequired }).ToArray());
+                fresh.Create(TestPage.All().Concat(new[] { updateRequired }).ToArray());
+                // The window's checks, subscribed when Run sets the DataContext, come before any page.
+                bool windowCheckedFirst = false;
+                fresh.Application.DetectComplete += (sender, e) => windowCheckedFirst = fresh.ViewModel.CurrentPage == null;
+                fresh.ViewModel.Detect();
+                Assert.True(windowCheckedFirst);
                 Assert.Equal(1, updateRequired.Initialized);
                 Assert.Equal("InstallWelcome", fresh.ViewModel.CurrentPage.PageName);
                 Assert.Equal(InstallationMode.Install, fresh.ViewModel.InstallationMode);
@@ -119,6 +124,24 @@ namespace RenneVik.Ui.Tests
                 Assert.Equal(LaunchAction.Uninstall, installer.Engine.PlannedAction);
                 Assert.Equal("Progress", installer.ViewModel.CurrentPage.PageName);
                 Assert.Equal(InstallationMode.Uninstall, installer.ViewModel.InstallationMode);
+            });
+        }
+
+        [Fact]
+        public void EmbeddedUninstallQuitsAfterApplyWithoutFinish()
+        {
+            Installer.OnOwnThread(() =>
+            {
+                var installer = new Installer(LaunchAction.Uninstall, Display.Embedded, new StandInPackage("TelreZoPackage", PackageState.Present));
+                installer.Engine.Installed = true;
+
+                installer.Detect();
+
+                Assert.Equal(PackageState.Absent, installer.Package.State);
+                // Planning shows Progress on the hidden window; apply's end shows nothing more.
+                Assert.Equal("Progress", installer.ViewModel.CurrentPage.PageName);
+                Assert.True(installer.ViewModel.Dispatcher.HasShutdownStarted);
+                Assert.Equal(0, installer.ViewModel.ExitCode);
             });
         }
 

@@ -58,7 +58,7 @@ namespace RenneVik.Ui.Tests
         public MainWindowViewModel Detect(params TestPage[] pages)
         {
             Create(pages);
-            Application.Engine.Detect();
+            ViewModel.Detect();
             return ViewModel;
         }
 

@@ -40,7 +40,6 @@ namespace Pelreria.VisualInstaller
             bootstrapper.DetectBegin += (sender, e) => installed = e.Installed;
             bootstrapper.DetectRelatedBundle += (sender, e) => newerVersionInstalled |= e.Operation == RelatedOperation.Downgrade;
             bootstrapper.DetectPackageComplete += Bootstrapper_DetectPackageComplete;
-            bootstrapper.DetectComplete += (sender, e) => OnUiThread(DetectComplete);
             bootstrapper.PlanComplete += Bootstrapper_PlanComplete;
             bootstrapper.Error += Bootstrapper_Error;
             bootstrapper.ApplyComplete += (sender, e) => OnUiThread(() => ApplyComplete(e.Status));
@@ -120,6 +119,16 @@ namespace Pelreria.VisualInstaller
         {
             Bootstrapper.Engine.StringVariables[name] = value;
             Model.Logger.Log("Bundle variable " + name + " set" + (logValue ? " to '" + value + "'" : string.Empty));
+        }
+
+        /// <summary>
+        /// Has Burn detect. Its DetectComplete handler is added here, after the window's own, so
+        /// the window's checks run before the first page is chosen.
+        /// </summary>
+        public void Detect()
+        {
+            Bootstrapper.DetectComplete += (sender, e) => OnUiThread(DetectComplete);
+            Bootstrapper.Engine.Detect(WindowHandle);
         }
 
         /// <summary>
@@ -232,10 +241,16 @@ namespace Pelreria.VisualInstaller
 
         /// <summary>
         /// A newer installed version gets its own page; an installed bundle, or Burn started to
-        /// uninstall or repair, gets maintenance; otherwise the install pages.
+        /// uninstall or repair, gets maintenance; otherwise the install pages. Nothing starts
+        /// when a check of the window has already stopped the installer.
         /// </summary>
         private void DetectComplete()
         {
+            if (Dispatcher.HasShutdownStarted)
+            {
+                return;
+            }
+
             LaunchAction action = Bootstrapper.Command.Action;
             string sequence = "Install";
             InstallationMode = InstallationMode.Install;
@@ -296,7 +311,7 @@ namespace Pelreria.VisualInstaller
         }
 
         /// <summary>
-        /// Shows Finish (done or cancelled) or FinishError; silent and passive runs quit.
+        /// Shows Finish (done or cancelled) or FinishError; silent, embedded and passive runs quit.
         /// </summary>
         private void ApplyComplete(int status)
         {
@@ -310,7 +325,7 @@ namespace Pelreria.VisualInstaller
             Model.Logger.Log("Apply complete with status " + status);
 
             Display display = Bootstrapper.Command.Display;
-            if (display == Display.None || display == Display.Passive)
+            if (display == Display.None || display == Display.Embedded || display == Display.Passive)
             {
                 Quit();
             }

@@ -26,17 +26,17 @@ namespace Pelreria.VisualInstaller
         }
 
         /// <summary>
-        /// Takes the named sequence and shows its first page; silent and passive runs walk it
-        /// instead.
+        /// Takes the named sequence and shows its first page; silent, embedded and passive runs
+        /// walk it instead, an embedded run as a silent one.
         /// </summary>
         public void Start(string sequenceName)
         {
             sequence = mainViewModel.Model.Configuration.UI.Sequences.First(s => s.Name == sequenceName).Pages;
 
             Display display = mainViewModel.Bootstrapper.Command.Display;
-            if (display == Display.None || display == Display.Passive)
+            if (display == Display.None || display == Display.Embedded || display == Display.Passive)
             {
-                WalkUnattended(display == Display.None);
+                WalkUnattended(display != Display.Passive);
             }
             else
             {

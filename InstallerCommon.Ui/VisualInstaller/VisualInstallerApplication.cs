@@ -50,7 +50,7 @@ namespace Pelreria.VisualInstaller
             viewModel.WindowHandle = new WindowInteropHelper(window).EnsureHandle();
             window.Closed += (sender, e) => viewModel.Quit();
 
-            Engine.Detect(viewModel.WindowHandle);
+            viewModel.Detect();
 
             if (Command.Display != Display.None && Command.Display != Display.Embedded)
             {
@@ -58,7 +58,7 @@ namespace Pelreria.VisualInstaller
             }
 
             Dispatcher.Run();
-            viewModel.Quit();
+            Engine.Quit(viewModel.ExitCode);
         }
     }
 }

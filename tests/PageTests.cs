@@ -1,4 +1,7 @@
 using System;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
 using System.IO;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Pelreria.VisualInstaller;
@@ -10,10 +13,23 @@ using Xunit;
 namespace RenneVik.Ui.Tests
 {
     /// <summary>
-    /// The rules of the options, progress and system check pages.
+    /// The rules of the welcome, options, progress and system check pages.
     /// </summary>
     public class PageTests
     {
+        [Fact]
+        public void ChoosingJapaneseSwitchesTheShownStrings()
+        {
+            var welcome = new WelcomePageViewModel(new Installer().Create());
+            string changed = null;
+            ((INotifyPropertyChanged)welcome.LocalizationReader).PropertyChanged += (sender, e) => changed = e.PropertyName;
+
+            welcome.SelectedLanguage = welcome.Languages.Single(language => language.TwoLetterISOLanguageName == "ja");
+
+            Assert.Equal("Item[]", changed);
+            Assert.Equal("次へ", welcome.LocalizationReader.GetString("Button_Next"));
+        }
+
         [Fact]
         public void RequiredSizeCountsWhatIsNotYetThereInMbOrGb()
         {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -10,14 +11,16 @@ namespace InstallerCommon.Ui.Localization
     /// <summary>
     /// Reads LocalizationStrings.xml beside the bootstrapper application: Language elements,
     /// by Culture, of String elements, by Id. A string missing in the culture comes from
-    /// English.
+    /// English. Setting the culture refreshes the texts bound through the indexer.
     /// </summary>
-    public class LocalizationReader : ILocalizationReader
+    public class LocalizationReader : ILocalizationReader, INotifyPropertyChanged
     {
         private const string English = "en";
 
         private readonly Dictionary<string, Dictionary<string, string>> languages;
         private CultureInfo culture;
+
+        public event PropertyChangedEventHandler PropertyChanged;
 
         public LocalizationReader(MainWindowViewModel mainViewModel)
         {
@@ -34,7 +37,11 @@ namespace InstallerCommon.Ui.Localization
         public CultureInfo Culture
         {
             get { return culture ?? CultureInfo.CurrentUICulture; }
-            set { culture = value; }
+            set
+            {
+                culture = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Item[]"));
+            }
         }
 
         public IEnumerable<CultureInfo> Cultures

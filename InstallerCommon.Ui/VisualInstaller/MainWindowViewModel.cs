@@ -189,21 +189,6 @@ namespace Pelreria.VisualInstaller
         }
 
         /// <summary>
-        /// Closes the window, or quits when there is none.
-        /// </summary>
-        public void Close()
-        {
-            if (MainWindow == null)
-            {
-                Quit();
-            }
-            else
-            {
-                CloseWindow();
-            }
-        }
-
-        /// <summary>
         /// Runs the action on the UI thread and waits for it.
         /// </summary>
         private void OnUiThread(Action action)
@@ -216,11 +201,6 @@ namespace Pelreria.VisualInstaller
             {
                 Dispatcher.Invoke(DispatcherPriority.Send, action);
             }
-        }
-
-        private void CloseWindow()
-        {
-            MainWindow.Window.Close();
         }
 
         private bool ConfirmCancel()

@@ -4,13 +4,14 @@ using Pelreria.Base.MVVM;
 namespace Pelreria.VisualInstaller
 {
     /// <summary>
-    /// The finish page: its texts and the command that closes the installer.
+    /// The finish page: its texts and the command that ends the installer.
     /// </summary>
     public class FinishPageViewModel : PageViewModelBase
     {
         public FinishPageViewModel(MainWindowViewModel mainWindowViewModel) : base(mainWindowViewModel)
         {
-            CloseCommand = new RelayCommand(param => MainWindowViewModel.Close());
+            Title = LocalizationReader.GetString("FinishPageTitle");
+            CloseCommand = new RelayCommand(param => MainWindowViewModel.Quit());
         }
 
         public string Subtitle

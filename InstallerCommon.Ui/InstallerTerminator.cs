@@ -1,5 +1,4 @@
 using System.Windows;
-using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Pelreria.VisualInstaller;
 
 namespace InstallerCommon.Ui
@@ -21,8 +20,7 @@ namespace InstallerCommon.Ui
             string message = string.Format(mainViewModel.LocalizationReader.GetString(messageId), productName);
             mainViewModel.Model.Logger.Log("Setup stopped: " + message);
 
-            Display display = mainViewModel.Bootstrapper.Command.Display;
-            if (display != Display.None && display != Display.Embedded)
+            if (!mainViewModel.Silent)
             {
                 ShowMessage(message, mainViewModel.LocalizationReader.GetString(captionId));
             }

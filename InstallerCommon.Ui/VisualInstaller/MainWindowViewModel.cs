@@ -98,6 +98,14 @@ namespace Pelreria.VisualInstaller
         }
 
         /// <summary>
+        /// True when Burn runs without UI: silent, or embedded in another bundle's run.
+        /// </summary>
+        internal bool Silent
+        {
+            get { return Bootstrapper.Command.Display == Display.None || Bootstrapper.Command.Display == Display.Embedded; }
+        }
+
+        /// <summary>
         /// True once an action was planned in this run.
         /// </summary>
         internal bool Planned { get; private set; }
@@ -304,8 +312,7 @@ namespace Pelreria.VisualInstaller
             ExitCode = Canceled ? ErrorInstallUserExit : status;
             Model.Logger.Log("Apply complete with status " + status);
 
-            Display display = Bootstrapper.Command.Display;
-            if (display == Display.None || display == Display.Embedded || display == Display.Passive)
+            if (Silent || Bootstrapper.Command.Display == Display.Passive)
             {
                 Quit();
             }

@@ -33,10 +33,9 @@ namespace Pelreria.VisualInstaller
         {
             sequence = mainViewModel.Model.Configuration.UI.Sequences.First(s => s.Name == sequenceName).Pages;
 
-            Display display = mainViewModel.Bootstrapper.Command.Display;
-            if (display == Display.None || display == Display.Embedded || display == Display.Passive)
+            if (mainViewModel.Silent || mainViewModel.Bootstrapper.Command.Display == Display.Passive)
             {
-                WalkUnattended(display != Display.Passive);
+                WalkUnattended(mainViewModel.Silent);
             }
             else
             {

@@ -52,7 +52,7 @@ namespace Pelreria.VisualInstaller
 
             viewModel.Detect();
 
-            if (Command.Display != Display.None && Command.Display != Display.Embedded)
+            if (!viewModel.Silent)
             {
                 window.Show();
             }

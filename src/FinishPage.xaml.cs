@@ -129,7 +129,7 @@ namespace RenneVik.Ui
             }
             else
             {
-                mainWindow.GoToState("Maintenance", false);
+                if (mainWindow != null) mainWindow.GoToState("Maintenance", false);
 
                 // On a cancelled uninstall the product stays installed, so the language picked in
                 // this run is written to the registry.

@@ -16,6 +16,7 @@ namespace InstallerCommon.Ui.Analytics
     public enum Dimension
     {
         ErrorCode,
-        LifeTime
+        LifeTime,
+        Language
     }
 }

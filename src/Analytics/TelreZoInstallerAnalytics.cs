@@ -12,7 +12,7 @@ namespace RenneVik.Ui.Analytics
     {
         public static void TrackInstallerLanguageChange(string language)
         {
-            MSAnalytics.TrackEvent("ChangeLanguage", "Installer", null, null, null, false);
+            MSAnalytics.TrackEvent("ChangeLanguage", "Installer", new Dictionary<Dimension, string> { { Dimension.Language, language } }, null, null, false);
         }
 
         public static void TrackClickOnSettingsIcon()

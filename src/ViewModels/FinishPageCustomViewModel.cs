@@ -38,11 +38,14 @@ namespace RenneVik.Ui.ViewModels
 			}
 			else
 			{
-				// Requires the main window to be a MainWindow; any other type makes the cast null
-				// before Activate.
+				// Any main window other than a MainWindow is not activated and leaves
+				// WasDotNetVersionLessThan48 false.
 				var mainWindow = mainViewModel.MainWindow as MainWindow;
-				mainWindow.Activate();
-				WasDotNetVersionLessThan48 = mainWindow.IsDotNetVersionLessThan48;
+				if (mainWindow != null)
+				{
+					mainWindow.Activate();
+					WasDotNetVersionLessThan48 = mainWindow.IsDotNetVersionLessThan48;
+				}
 				// Runtimes below .NET 4.8 get the "almost there" title in place of the finished
 				// one.
 				if (WasDotNetVersionLessThan48)

@@ -18,7 +18,6 @@ using System.Windows.Markup;
 using Pelreria.Base.UI.Controls;
 using InstallerCommon.Ui.Utils;
 using InstallerCommon.Ui.Enums;
-using InstallerCommon.Ui;
 using Pelreria.Base.MVVM;
 
 namespace Pelreria.VisualInstaller

@@ -373,7 +373,7 @@ namespace RenneVik.Ui.ViewModels
 		private bool ValidatePathsInternal()
 		{
 			var diskSpaceChecker = new DiskSpaceCalculator(MainWindowViewModel);
-			string systemDir = Environment.GetFolderPath(System.Environment.SpecialFolder.System);
+			string systemDir = Environment.GetFolderPath(Environment.SpecialFolder.System);
 			// The directory validator runs only when folder selection is shown, and the system
 			// folder fills the other path arguments. A failure here is a path error, not a space
 			// error, so the overflow flag is cleared.

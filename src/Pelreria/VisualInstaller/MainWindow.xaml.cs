@@ -65,7 +65,7 @@ namespace Pelreria.VisualInstaller
         const string MessageBoxStylePath = "pack://application:,,,/InstallerCommon.Ui;component/Themes/MessageBoxDialogStyle.xaml";
         #endregion
 
-        private Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LaunchAction burnAction;
+        private LaunchAction burnAction;
 
         public MainWindowViewModel MainViewModel => DataContext as MainWindowViewModel;
 
@@ -152,7 +152,7 @@ namespace Pelreria.VisualInstaller
                 if (closeCommandProp != null)
                 {
                     viewModel.Model.Logger.Log("Close Command property found");
-                    var command = closeCommandProp.GetValue(currPage, null) as System.Windows.Input.ICommand;
+                    var command = closeCommandProp.GetValue(currPage, null) as ICommand;
                     if (command != null)
                     {
                         viewModel.Model.Logger.Log("Executing close command");
@@ -175,7 +175,7 @@ namespace Pelreria.VisualInstaller
         {
             MainWindowViewModel viewModel = this.DataContext as MainWindowViewModel;
 
-            if (viewModel != null && viewModel.CurrentPage is RenneVik.Ui.CustomPages.UpdateRequiredPage)
+            if (viewModel != null && viewModel.CurrentPage is UpdateRequiredPage)
             {
                 TelreZoInstallerAnalytics.TrackUpdateRequiredPageCloseClicked();
             }
@@ -241,7 +241,7 @@ namespace Pelreria.VisualInstaller
         {
             if (rootGrid != null)
             {
-                var groups = VisualStateManager.GetVisualStateGroups(rootGrid) as System.Collections.IList;
+                var groups = VisualStateManager.GetVisualStateGroups(rootGrid);
                 if (groups != null && groups.Count > 0)
                 {
                     VisualStateGroup group = groups[0] as VisualStateGroup;
@@ -356,7 +356,7 @@ namespace Pelreria.VisualInstaller
             base.OnPropertyChanged(e);
         }
 
-        private void Bootstrapper_DetectComplete(object sender, Microsoft.Tools.WindowsInstallerXml.Bootstrapper.DetectCompleteEventArgs e)
+        private void Bootstrapper_DetectComplete(object sender, DetectCompleteEventArgs e)
         {
             // Invoke blocks the bootstrapper callback until these checks finish on the UI thread.
             Dispatcher.Invoke(new Action(() =>
@@ -364,7 +364,7 @@ namespace Pelreria.VisualInstaller
                 burnAction = MainViewModel.StatusInfo.BurnAction;
                 // The platform and old-suite checks run only for Install. For any other action
                 // IsOldOSInstalled stays false.
-                if(burnAction == Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LaunchAction.Install)
+                if(burnAction == LaunchAction.Install)
                 {
                     this.DetectX64InstallerRunningOnX86OperatingSystem();
 
@@ -378,14 +378,14 @@ namespace Pelreria.VisualInstaller
         /// </summary>
         /// <param name="sender"></param> 
         /// <param name="e"></param>
-        private void BootstrapperDetectRelatedBundle(object sender, Microsoft.Tools.WindowsInstallerXml.Bootstrapper.DetectRelatedBundleEventArgs e)
+        private void BootstrapperDetectRelatedBundle(object sender, DetectRelatedBundleEventArgs e)
         {
             // Set for every related bundle, whatever its operation.
             this.IsAnyVersionInstalled = true; // at least one TelreZo version is installed on the system
 
             // Detected other installed TelreZo version - x86 or/and x64
-            if (e.Operation == Microsoft.Tools.WindowsInstallerXml.Bootstrapper.RelatedOperation.MajorUpgrade ||
-                e.Operation == Microsoft.Tools.WindowsInstallerXml.Bootstrapper.RelatedOperation.MinorUpdate)
+            if (e.Operation == RelatedOperation.MajorUpgrade ||
+                e.Operation == RelatedOperation.MinorUpdate)
             {
                 IsOldVersionInstalled = true;
                 // BeginInvoke queues the check and returns at once. It runs once for each upgrade

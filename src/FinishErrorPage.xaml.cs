@@ -61,7 +61,7 @@ namespace RenneVik.Ui
             // The view model may already carry an error message; the package lookup below only
             // fills it when it does not.
             model = new FinishErrorPageCustomViewModel(mainViewModel,
-                                                       "TelreZo");
+                                                       Constants.TelreZoProductName);
 
             // Falls back to the failed package's own error only when no message exists yet and the
             // final result names a package.

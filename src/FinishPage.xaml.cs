@@ -151,7 +151,7 @@ namespace RenneVik.Ui
             // Two-letter ISO code of the UI culture, for example "de" for a German culture.
             string currentLanguage = model.MainWindowViewModel.LocalizationReader.Culture.TwoLetterISOLanguageName;
             LanguageRegistryStore registryLanguageStore = new
-                LanguageRegistryStore("TelreZo");
+                LanguageRegistryStore(Constants.TelreZoProductName);
             registryLanguageStore.WriteLanguageToRegistry(currentLanguage);
         }
     }

@@ -135,7 +135,7 @@ namespace RenneVik.Ui.ViewModels
 		{
 			try
 			{
-				Process.Start(Path.Combine(TelreZoInstallPath.Get(Model.Logger), "TelreZo.exe"));
+				Process.Start(Path.Combine(TelreZoInstallPath.Get(Model.Logger), Constants.TelreZoExeName));
 				// Shutdown is reached only when Process.Start did not throw, so a failed launch
 				// leaves the installer open.
 				Application.Current.Shutdown();

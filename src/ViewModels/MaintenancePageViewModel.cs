@@ -94,7 +94,7 @@ namespace RenneVik.Ui.ViewModels
 			try
 			{
 				// Unlike the finish page, the installer keeps running after a successful launch.
-				Process.Start(Path.Combine(TelreZoInstallPath.Get(Model.Logger), "TelreZo.exe"));
+				Process.Start(Path.Combine(TelreZoInstallPath.Get(Model.Logger), Constants.TelreZoExeName));
 			}
 			catch (Exception)
 			{

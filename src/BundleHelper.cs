@@ -42,13 +42,13 @@ namespace RenneVik.Ui
             {
                 using (RegistryKey localMachine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView))
                 {
-                    string unistallKeyPath = UninstallSubKey + "\\" + bundleId;
+                    string uninstallKeyPath = UninstallSubKey + "\\" + bundleId;
 
-                    using (RegistryKey unistallKey = localMachine.OpenSubKey(unistallKeyPath))
+                    using (RegistryKey uninstallKey = localMachine.OpenSubKey(uninstallKeyPath))
                     {  
-                        if((string)unistallKey.GetValue(DisplayNameRegValueName) == productName)
+                        if((string)uninstallKey.GetValue(DisplayNameRegValueName) == productName)
                         {
-                            upgradeCode = ((string[])unistallKey.GetValue(BundleUpgradeCodeValueName)).FirstOrDefault();
+                            upgradeCode = ((string[])uninstallKey.GetValue(BundleUpgradeCodeValueName)).FirstOrDefault();
                             found = !string.IsNullOrWhiteSpace(upgradeCode);
                         }
                     }

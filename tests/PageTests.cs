@@ -77,8 +77,8 @@ namespace RenneVik.Ui.Tests
                 Assert.Equal("The folder is not a valid path.", options.InstallPathError);
                 Assert.Equal("relative/TelreZo", installer.Engine.Variables["InstallFolder"]);
 
-                Assert.True(InstallPathHelper.IsRequiredSizeOverlowed(Path.GetTempPath(), ulong.MaxValue));
-                Assert.False(InstallPathHelper.IsRequiredSizeOverlowed(Path.GetTempPath(), 1));
+                Assert.True(InstallPathHelper.IsRequiredSizeOverflowed(Path.GetTempPath(), ulong.MaxValue));
+                Assert.False(InstallPathHelper.IsRequiredSizeOverflowed(Path.GetTempPath(), 1));
             });
         }
 

@@ -388,7 +388,7 @@ namespace RenneVik.Ui.ViewModels
 			{
 				// If the space check throws, the message is logged and the path counts as valid,
 				// so installation is not blocked. The flag then keeps its earlier value.
-				isDriveSpaceOverflow = InstallPathHelper.IsRequiredSizeOverlowed(InstallDir, PackageSize);
+				isDriveSpaceOverflow = InstallPathHelper.IsRequiredSizeOverflowed(InstallDir, PackageSize);
 				return !isDriveSpaceOverflow;
 			}
 			catch (Exception iex)

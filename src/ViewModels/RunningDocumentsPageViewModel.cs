@@ -102,7 +102,7 @@ namespace RenneVik.Ui.ViewModels
 		/// <param name="p">process to be watched</param>
 		/// <param name="logger">the logger</param>
 		/// <param name="installPath">the installation dir of TelreZo</param>
-		static void TryAddProccess(ObservableCollection<RunningAppInfoViewModel> collection, Process p, Logger logger, string installPath)
+		static void TryAddProcess(ObservableCollection<RunningAppInfoViewModel> collection, Process p, Logger logger, string installPath)
 		{
 			// A process that cannot be wrapped is logged and left out, so it never holds up the
 			// page.
@@ -135,7 +135,7 @@ namespace RenneVik.Ui.ViewModels
 
                 foreach (var process in telreZoProcesses)
 				{
-					TryAddProccess(currentRunningApps, process, logger, installPath);
+					TryAddProcess(currentRunningApps, process, logger, installPath);
 				}
 			}
 
@@ -153,14 +153,14 @@ namespace RenneVik.Ui.ViewModels
 				if (processes > 0)
 				{
 					logger.Log("Found TelreZoUpdater process.");
-					using (var pippe = new NamedPipeClientStream(".", PipeName, PipeDirection.Out))
+					using (var pipe = new NamedPipeClientStream(".", PipeName, PipeDirection.Out))
 					{
-						pippe.Connect(5000);
-						if (pippe.IsConnected)
+						pipe.Connect(5000);
+						if (pipe.IsConnected)
 						{
 							logger.Log("Connected to TelreZo pipe");
 							// Disposing the writer flushes the quit command and closes the pipe.
-							using (var writer = new StreamWriter(pippe))
+							using (var writer = new StreamWriter(pipe))
 							{
 								writer.Write(QuitCommand);
 								logger.Log("Message sent");

@@ -8,7 +8,7 @@ namespace Pelreria.VisualInstaller.Utilities.PathValidators
         /// True when the drive of installDir has less free space than requiredBytes. Throws
         /// when the drive can't be read.
         /// </summary>
-        public static bool IsRequiredSizeOverlowed(string installDir, ulong requiredBytes)
+        public static bool IsRequiredSizeOverflowed(string installDir, ulong requiredBytes)
         {
             var drive = new DriveInfo(Path.GetPathRoot(Path.GetFullPath(installDir)));
             return (ulong)drive.AvailableFreeSpace < requiredBytes;

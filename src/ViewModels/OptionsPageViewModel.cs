@@ -413,20 +413,17 @@ namespace RenneVik.Ui.ViewModels
 			// download size unless it is already Cached. For example, 200 MB install plus 50 MB
 			// download gives 250 MB, or 200 MB if cached. Returns 0 when all packages are Present.
 			ulong totalSize = 0;
-			var diskSpace = new DiskSpaceCalculator.DiskSpace();
 
 			foreach (Package package in MainWindowViewModel.StatusInfo.Packages)
 			{
 				if (package.InitialState != PackageState.Present)
 				{
-					diskSpace.TotalSize += package.RequiredInstallSize.TotalMaxSize;
+					totalSize += package.RequiredInstallSize.TotalMaxSize;
 
 					if (package.InitialState != PackageState.Cached)
 					{
-						diskSpace.TotalSize += package.PackageSize;
+						totalSize += package.PackageSize;
 					}
-
-					totalSize = diskSpace.TotalSize;
 				}
 			}
 
@@ -440,7 +437,6 @@ namespace RenneVik.Ui.ViewModels
 		ulong CalculateOfficeSuitePackageSize()
 		{
 			ulong totalSize = 0;
-			var diskSpace = new DiskSpaceCalculator.DiskSpace();
 
 			foreach (Package package in MainWindowViewModel.StatusInfo.Packages)
 			{
@@ -449,14 +445,12 @@ namespace RenneVik.Ui.ViewModels
 				if (package.InitialState == PackageState.Present &&
 					package.PackageId == TelreZoPackageId)
 				{
-					diskSpace.TotalSize += package.RequiredInstallSize.TotalMaxSize;
+					totalSize += package.RequiredInstallSize.TotalMaxSize;
 
 					if (package.InitialState != PackageState.Cached)
 					{
-						diskSpace.TotalSize += package.PackageSize;
+						totalSize += package.PackageSize;
 					}
-
-					totalSize = diskSpace.TotalSize;
 				}
 			}
 
@@ -489,8 +483,7 @@ namespace RenneVik.Ui.ViewModels
 				requiredSize = String.Format(MainWindowViewModel.LocalizationReader.GetString("General_GB"), gigaBytes);
 			}
 
-			String installSizeString = String.Format(MainWindowViewModel.LocalizationReader.GetString("General_InstallSizeInformation"), requiredSize);
-			return installSizeString;
+			return String.Format(MainWindowViewModel.LocalizationReader.GetString("General_InstallSizeInformation"), requiredSize);
 
 		}
 		# endregion

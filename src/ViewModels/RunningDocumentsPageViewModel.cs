@@ -128,14 +128,13 @@ namespace RenneVik.Ui.ViewModels
 			{
 				_runningApps = new ObservableCollection<RunningAppInfoViewModel>();
 				logger.Log("Looking for running documents");
-				var currentRunningApps = _runningApps;
 
 				string installPath = TelreZoInstallPath.Get(logger);
 				var telreZoProcesses = Process.GetProcessesByName("TelreZo");
 
                 foreach (var process in telreZoProcesses)
 				{
-					TryAddProcess(currentRunningApps, process, logger, installPath);
+					TryAddProcess(_runningApps, process, logger, installPath);
 				}
 			}
 

@@ -58,13 +58,5 @@ namespace Pelreria.VisualInstaller.Utilities.PathValidators
                 return "ErrorMessage_InvalidPath";
             }
         }
-
-        /// <summary>
-        /// The space the packages to install need, in bytes.
-        /// </summary>
-        public class DiskSpace
-        {
-            public ulong TotalSize { get; set; }
-        }
     }
 }

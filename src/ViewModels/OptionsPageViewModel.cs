@@ -27,7 +27,7 @@ namespace RenneVik.Ui.ViewModels
 		private RelayCommand _installCommand;
 		private RelayCommand _backCommand;
 		
-		public bool isInstallEnabled = false;
+		public bool isAbleToInstall = false;
 		private bool isDriveSpaceOverflow;
 
 		/// <summary>
@@ -98,13 +98,13 @@ namespace RenneVik.Ui.ViewModels
 		{
 			get
 			{
-				return isInstallEnabled;
+				return isAbleToInstall;
 			}
 			set
 			{
-				if (isInstallEnabled != value)
+				if (isAbleToInstall != value)
 				{
-					isInstallEnabled = value;
+					isAbleToInstall = value;
 					OnPropertyChanged("IsAbleToInstall");
 				}
 			}
